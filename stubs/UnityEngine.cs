@@ -36,8 +36,6 @@ namespace UnityEngine
     public enum StereoTargetEyeMask
     {
         None,
-        Left,
-        Right,
         Both
     }
 
