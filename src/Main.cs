@@ -83,9 +83,7 @@ namespace SpectatorFov
             Page presets = root.CreatePage("Presets", Color.magenta);
             foreach (float preset in new[] { 60f, 90f, 110f, 130f, 150f, 170f })
             {
-                // Copied into a loop-local variable so each preset button keeps its own value.
-                float value = preset; // capture
-                presets.CreateFunction($"{value:0}°", Color.white, () => SetFov(value, updateMenu: true));
+                presets.CreateFunction($"{preset:0}°", Color.white, () => SetFov(preset, updateMenu: true));
             }
             root.CreateFunction("Reset FOV", Color.red, () => SetFov(DefaultFov, updateMenu: true));
 
