@@ -182,10 +182,9 @@ namespace SpectatorFov
         {
             string filter = _nameFilter.Value;
 
-            Il2CppInterop.Runtime.InteropTypes.Arrays.Il2CppArrayBase<Camera> all = UnityEngine.Object.FindObjectsOfType<Camera>();
             var picked = new System.Collections.Generic.List<Camera>();
 
-            foreach (Camera c in all)
+            foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
             {
                 // Unity's overloaded == also catches cameras that are destroyed but still
                 // returned.
@@ -221,8 +220,7 @@ namespace SpectatorFov
             // Rescans first so the controlled count printed at the end matches the current scene.
             Rescan();
             LoggerInstance.Msg("--- All cameras ---");
-            Il2CppInterop.Runtime.InteropTypes.Arrays.Il2CppArrayBase<Camera> all = UnityEngine.Object.FindObjectsOfType<Camera>();
-            foreach (Camera c in all)
+            foreach (Camera c in UnityEngine.Object.FindObjectsOfType<Camera>())
             {
                 LoggerInstance.Msg($"{c.name} | stereo={c.stereoTargetEye} | rt={c.targetTexture != null} | enabled={c.enabled} | fov={c.fieldOfView}");
             }
