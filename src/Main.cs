@@ -157,7 +157,7 @@ namespace SpectatorFov
             {
                 // Unity's overloaded == reports destroyed cameras as null, which is normal between
                 // scans.
-                if (cam == null) continue; // destroyed between scans, i.e. normal
+                if (cam == null) continue;
                 cam.fieldOfView = fov;
             }
         }
